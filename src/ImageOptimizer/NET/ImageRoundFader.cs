@@ -132,7 +132,7 @@ namespace TORLANEX.ImageOptimizer.NET
 
             rMathannoe = Nearity *
                 (FadeToColor.R - CurrentPixel.R);
-            byte r = (byte)(CurrentPixel.R + rMathannoe);
+            byte r = (byte)(CurrentPixel.R + rMathannoe * Nearity);
             rMathannoe = Nearity*(FadeToColor.G - CurrentPixel.G);
             byte g = (byte)(CurrentPixel.G +
               (rMathannoe) * Nearity);

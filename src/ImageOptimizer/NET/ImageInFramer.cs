@@ -101,7 +101,8 @@ namespace TORLANEX.ImageOptimizer.NET
          HeighrationFrameToImage /= _FrameHeight - 2 * _FrameHeightBorder;
          newWidth = (int)(WidrationFrameToImage * _FrameWidth);
          newHeight = (int)(HeighrationFrameToImage * _FrameHeight);
-         _Frame = new Bitmap(_Frame , newWidth , newHeight);
+         using(Bitmap oldFrame = _Frame)
+             _Frame = new Bitmap(oldFrame , newWidth , newHeight);
 
 
 

@@ -145,6 +145,7 @@ namespace TORLANEX.ImageOptimizer.NET
         
             // The width border is parsed as Int16, so the stored value must fit in -32768..32767.
             ImageInFramer im = new ImageInFramer((Bitmap)source , (Bitmap)frame , Int16.Parse(FW) ,Int32.Parse(FH));
+            frame.Dispose();
 
 			result = (Image)im.putInFrame();
 
@@ -168,6 +169,7 @@ namespace TORLANEX.ImageOptimizer.NET
 				frame = (Image)_resourceManager.GetObject(findStr+".Image");
         
             ImageInFramer im = new ImageInFramer((Bitmap)source , (Bitmap)frame , Int16.Parse(FW) ,Int32.Parse(FH));
+            frame.Dispose();
 
 			result = (Image)im.putInFrame();
 
@@ -226,7 +228,9 @@ namespace TORLANEX.ImageOptimizer.NET
 			
 			if(photoWidth != sourceImage.Width || photoHeight != sourceImage.Height)
 			{
-				sourceImage_Reloaded = new System.Drawing.Bitmap(sourceImage_Reloaded, photoWidth, photoHeight);
+				// Each step returns a new bitmap, so the one it replaces is disposed.
+				using(Image previous = sourceImage_Reloaded)
+					sourceImage_Reloaded = new System.Drawing.Bitmap(previous, photoWidth, photoHeight);
 			}
 		
 
@@ -237,7 +241,8 @@ namespace TORLANEX.ImageOptimizer.NET
 			{
 				// Effects run after resizing, so the fade percentage applies to the resized
 				// smaller side.
-				sourceImage_Reloaded = this.FadeAroundImage(sourceImage_Reloaded,_FadeAround_Color,_FadeWidthPercent);
+				using(Image previous = sourceImage_Reloaded)
+					sourceImage_Reloaded = this.FadeAroundImage(previous,_FadeAround_Color,_FadeWidthPercent);
 			}
 
 			
@@ -245,13 +250,15 @@ namespace TORLANEX.ImageOptimizer.NET
 				if(_FrameType != FrameType.None
 					& this.SpecialEffect == SpecialEffect.PutInFrame )
 				{
-					sourceImage_Reloaded = this.putInFrame(sourceImage_Reloaded);
+					using(Image previous = sourceImage_Reloaded)
+						sourceImage_Reloaded = this.putInFrame(previous);
 				}
 
 			// Shadow Special Effect
 				if(this.SpecialEffect == SpecialEffect.Shadow)
 				{
-					sourceImage_Reloaded = this.Shadow(sourceImage_Reloaded);
+					using(Image previous = sourceImage_Reloaded)
+						sourceImage_Reloaded = this.Shadow(previous);
 				}
 
 			

@@ -318,8 +318,15 @@ namespace TORLANEX.ImageOptimizer.NET
 				}
 			}
 
-			Image processed = this.Optimize(sourceImage);
-			sourceImage.Dispose();
+			Image processed;
+			try
+			{
+				processed = this.Optimize(sourceImage);
+			}
+			finally
+			{
+				sourceImage.Dispose();
+			}
 			EncoderParameters encoderParams = new EncoderParameters();
 			EncoderParameter encoderParam = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)ImgQuality);
 			encoderParams.Param[0] = encoderParam;
@@ -366,17 +373,31 @@ namespace TORLANEX.ImageOptimizer.NET
 				return new byte[]{};
         
 			Image sourceImage = Image.FromStream(postedFile.InputStream);
-			Image processed = this.Optimize(sourceImage);
-			sourceImage.Dispose();
+			Image processed;
+			try
+			{
+				processed = this.Optimize(sourceImage);
+			}
+			finally
+			{
+				sourceImage.Dispose();
+			}
 			EncoderParameters encoderParams = new EncoderParameters();
 			EncoderParameter encoderParam = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)ImgQuality);
 			encoderParams.Param[0] = encoderParam;
 			ImageCodecInfo imageEncoders = ImageCodecInfo.GetImageEncoders()[1]; // *** JPEG ***
 			System.IO.MemoryStream resizedMemoryStream = new System.IO.MemoryStream();
-			processed.Save(resizedMemoryStream, imageEncoders, encoderParams);
-			byte[] tempPostedFileData = resizedMemoryStream.ToArray();
-			processed.Dispose();
-			resizedMemoryStream.Close();
+			byte[] tempPostedFileData;
+			try
+			{
+				processed.Save(resizedMemoryStream, imageEncoders, encoderParams);
+				tempPostedFileData = resizedMemoryStream.ToArray();
+			}
+			finally
+			{
+				processed.Dispose();
+				resizedMemoryStream.Close();
+			}
 			return tempPostedFileData;
 		}  
 		public void Optimize(string ImagePath)

@@ -66,13 +66,13 @@ namespace TORLANEX.ImageOptimizer.NET
             {
                 // 1 at the edge and falling toward 0 inward. Example: a band of 10 at distance 5
                 // gives 0.75.
-                double Nearity = 1.0 - Math.Pow((double)x / (double)FadeWidth, 2.0);
+                double Nearness = 1.0 - Math.Pow((double)x / (double)FadeWidth, 2.0);
 
                 // The row range narrows with x, so each corner is split roughly along its diagonal
                 // between two sides.
                 for (y = x; y < (ImageHeight - x); y++)
                 {
-                    this.SetColor(Nearity);
+                    this.SetColor(Nearness);
                 }
 
             }
@@ -83,13 +83,13 @@ namespace TORLANEX.ImageOptimizer.NET
             {
                 // The distance runs from FadeWidth down to 1, so the outermost column gets 1 -
                 // (1/FadeWidth)^2, not 1.
-                double Nearity =
+                double Nearness =
                       1.0 - Math.Pow(((double)(ImageWidth - x)) / (double)FadeWidth, 2.0);
 
                 for (y = (ImageWidth - x);
                          y < (ImageHeight - (ImageWidth - x) + 1); y++)
                 {
-                    this.SetColor(Nearity);
+                    this.SetColor(Nearness);
                 }
 
             }
@@ -97,11 +97,11 @@ namespace TORLANEX.ImageOptimizer.NET
             //Top Side
             for (y = 0; y < FadeWidth; y++)
             {
-                double Nearity = 1.0 - Math.Pow((double)y / (double)FadeWidth, 2.0);
+                double Nearness = 1.0 - Math.Pow((double)y / (double)FadeWidth, 2.0);
 
                 for (x = y; x < (ImageWidth - y); x++)
                 {
-                    this.SetColor(Nearity);
+                    this.SetColor(Nearness);
 
                 }
             }
@@ -110,13 +110,13 @@ namespace TORLANEX.ImageOptimizer.NET
             for (y = (ImageHeight - FadeWidth);
                      y < ImageHeight; y++)
             {
-                double Nearity =
+                double Nearness =
                      1.0 - Math.Pow(((double)(ImageHeight - y)) / (double)FadeWidth, 2.0);
 
                 for (x = (ImageHeight - y);
                          x < (ImageWidth - (ImageHeight - y)); x++)
                 {
-                    this.SetColor(Nearity);
+                    this.SetColor(Nearness);
                 }
             }
         }
@@ -124,22 +124,20 @@ namespace TORLANEX.ImageOptimizer.NET
         /// Works on the pixel at the x and y fields set by the calling loop, so it must only be
         /// called from inside those loops.
         /// </summary>
-        private void SetColor(double Nearity)
+        private void SetColor(double Nearness)
         {
             this.CurrentPixel = Picture.GetPixel(x, y);
 
-            double rMathannoe = 0;
-
-            rMathannoe = Nearity *
+            double weightedDifference = Nearness *
                 (FadeToColor.R - CurrentPixel.R);
-            byte r = (byte)(CurrentPixel.R + rMathannoe * Nearity);
-            rMathannoe = Nearity*(FadeToColor.G - CurrentPixel.G);
+            byte r = (byte)(CurrentPixel.R + weightedDifference * Nearness);
+            weightedDifference = Nearness*(FadeToColor.G - CurrentPixel.G);
             byte g = (byte)(CurrentPixel.G +
-              (rMathannoe) * Nearity);
-            rMathannoe = Nearity *
+              (weightedDifference) * Nearness);
+            weightedDifference = Nearness *
                   (FadeToColor.B - CurrentPixel.B);
             byte b = (byte)(CurrentPixel.B +
-                 (rMathannoe * Nearity));
+                 (weightedDifference * Nearness));
 
             this.CurrentPixel = Color.FromArgb(r, g, b);
             Picture.SetPixel(x, y, CurrentPixel);

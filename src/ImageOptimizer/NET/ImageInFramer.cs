@@ -88,19 +88,17 @@ namespace TORLANEX.ImageOptimizer.NET
             int _ImageHeight = _SourceImage.Height;
             int _FrameWidth = _Frame.Width;
             int _FrameHeight = _Frame.Height;
-            int _FrameWidthBorder = this._FrameWidthBorder;
-            int _FrameHeightBorder = this._FrameHeightBorder;
             int newWidth;
             int newHeight;
             // The frame must be wider than twice its border, or the divisor is zero or negative.
             // Example: a 400-wide source, a 200-wide frame and a 20 border give 400 / 160 = 2.5.
             // The frame becomes 500 wide, the border 50, and the inner area 400.
-            double WidrationFrameToImage = ((double)(_ImageWidth));
-            WidrationFrameToImage /= _FrameWidth - 2 * _FrameWidthBorder;
-         double HeighrationFrameToImage = ((double)(_ImageHeight)) ;
-         HeighrationFrameToImage /= _FrameHeight - 2 * _FrameHeightBorder;
-         newWidth = (int)(WidrationFrameToImage * _FrameWidth);
-         newHeight = (int)(HeighrationFrameToImage * _FrameHeight);
+            double widthRatio = ((double)(_ImageWidth));
+            widthRatio /= _FrameWidth - 2 * _FrameWidthBorder;
+         double heightRatio = ((double)(_ImageHeight)) ;
+         heightRatio /= _FrameHeight - 2 * _FrameHeightBorder;
+         newWidth = (int)(widthRatio * _FrameWidth);
+         newHeight = (int)(heightRatio * _FrameHeight);
          using(Bitmap oldFrame = _Frame)
              _Frame = new Bitmap(oldFrame , newWidth , newHeight);
 
@@ -120,9 +118,9 @@ namespace TORLANEX.ImageOptimizer.NET
             {
                 for (int y = 0; y < _SourceImage.Height; y++)
                 { 
-                    Color pixelInSorsImage;
-                    pixelInSorsImage = _SourceImage.GetPixel(i, y);
-                    _Frame.SetPixel((_XPositionPixelOfSource_inFrame + i), (_YPositionPixelOfSource_inFrame + y), pixelInSorsImage);
+                    Color pixelInSourceImage;
+                    pixelInSourceImage = _SourceImage.GetPixel(i, y);
+                    _Frame.SetPixel((_XPositionPixelOfSource_inFrame + i), (_YPositionPixelOfSource_inFrame + y), pixelInSourceImage);
                 }
             
             }

@@ -274,19 +274,19 @@ namespace TORLANEX.ImageOptimizer.NET
 			graph.TextRenderingHint = TextRenderingHint.AntiAlias;
 			// The font is a thirtieth of the width, at most half the height, and at most 26.
 			// Example: 600x400 gives 20. Under 30 pixels wide the size is 0, and new Font throws.
-			int pummy = source.Width / 30;
-			int pummyH = (source.Height / 2);
-			int minpummy =  Math.Min(pummyH , pummy);
-			minpummy = Math.Min(minpummy , 26);
-			Font f = new Font("Comic Sans MS", (float)minpummy, FontStyle.Bold);
+			int sizeByWidth = source.Width / 30;
+			int sizeByHeight = source.Height / 2;
+			int fontSize =  Math.Min(sizeByHeight , sizeByWidth);
+			fontSize = Math.Min(fontSize , 26);
+			Font f = new Font("Comic Sans MS", fontSize, FontStyle.Bold);
 			SizeF signsize = graph.MeasureString(sign , f);
-			float x = ((float)source.Width - signsize.Width) / 2;
-			float y = ((float)source.Height  - (float)signsize.Height - 5);
+			float x = (source.Width - signsize.Width) / 2;
+			float y = source.Height - signsize.Height - 5;
 			// The two maroon copies are offset by (+2,+2) and (-1,-1) and drawn before the white
 			// text, so they show as an outline behind it.
-			graph.DrawString(sign, f , Brushes.Maroon, (float)x + (float)2, (float)y + (float)2);
-			graph.DrawString(sign, f , Brushes.Maroon, (float)x - (float)1, (float)y - 1);
-			graph.DrawString(sign, f , Brushes.White, (float)x, (float)y);
+			graph.DrawString(sign, f , Brushes.Maroon, x + 2, y + 2);
+			graph.DrawString(sign, f , Brushes.Maroon, x - 1, y - 1);
+			graph.DrawString(sign, f , Brushes.White, x, y);
 			f.Dispose();
 			graph.Dispose();
 		

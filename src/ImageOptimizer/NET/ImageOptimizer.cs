@@ -131,7 +131,6 @@ namespace TORLANEX.ImageOptimizer.NET
 		private Image putInFrame(Image source)
 		{
 			Image frame;
-			Image result;
 			// Resource keys come from the enum name. For Frame2 these are "Frame2.Height",
 			// "Frame2.Width" and "Frame2.Image". A missing key makes GetObject return null, and
 			// ToString then throws.
@@ -147,9 +146,7 @@ namespace TORLANEX.ImageOptimizer.NET
             ImageInFramer im = new ImageInFramer((Bitmap)source , (Bitmap)frame , Int16.Parse(FW) ,Int32.Parse(FH));
             frame.Dispose();
 
-			result = (Image)im.putInFrame();
-
-			return result;
+			return im.putInFrame();
 		}
 
 
@@ -158,7 +155,6 @@ namespace TORLANEX.ImageOptimizer.NET
 		private Image Shadow(Image source)
 		{
 			Image frame;
-			Image result;
 			// Uses the same resource set and ImageInFramer as framing, with fixed "Shadow" keys.
 			string findStr = "Shadow";
 			string FH;
@@ -171,9 +167,7 @@ namespace TORLANEX.ImageOptimizer.NET
             ImageInFramer im = new ImageInFramer((Bitmap)source , (Bitmap)frame , Int16.Parse(FW) ,Int32.Parse(FH));
             frame.Dispose();
 
-			result = (Image)im.putInFrame();
-
-			return result;
+			return im.putInFrame();
 		}
 
 	
@@ -182,10 +176,10 @@ namespace TORLANEX.ImageOptimizer.NET
 
 		private Image FadeAroundImage(Image source, Color FadeColor , int fadeWidth)
         {
-            ImageRoundFader Out = new ImageRoundFader((Bitmap)source);
+            ImageRoundFader fader = new ImageRoundFader((Bitmap)source);
             // int.MaxValue as the cap means only the percentage limits the fade width.
-            Out.FadeAroundTo(FadeColor, fadeWidth, int.MaxValue);
-            return Out.Picture;
+            fader.FadeAroundTo(FadeColor, fadeWidth, int.MaxValue);
+            return fader.Picture;
         }
 
 
@@ -330,11 +324,11 @@ namespace TORLANEX.ImageOptimizer.NET
 			EncoderParameters encoderParams = new EncoderParameters();
 			EncoderParameter encoderParam = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)ImgQuality);
 			encoderParams.Param[0] = encoderParam;
-			ImageCodecInfo imageEncoders = ImageCodecInfo.GetImageEncoders()[1]; // *** JPEG ***
+			ImageCodecInfo jpegEncoder = ImageCodecInfo.GetImageEncoders()[1]; // *** JPEG ***
 
 			try
 			{
-				processed.Save(OptimizedImagePath, imageEncoders, encoderParams);
+				processed.Save(OptimizedImagePath, jpegEncoder, encoderParams);
 			}
 			catch(Exception ex)
 			{
@@ -385,12 +379,12 @@ namespace TORLANEX.ImageOptimizer.NET
 			EncoderParameters encoderParams = new EncoderParameters();
 			EncoderParameter encoderParam = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)ImgQuality);
 			encoderParams.Param[0] = encoderParam;
-			ImageCodecInfo imageEncoders = ImageCodecInfo.GetImageEncoders()[1]; // *** JPEG ***
+			ImageCodecInfo jpegEncoder = ImageCodecInfo.GetImageEncoders()[1]; // *** JPEG ***
 			System.IO.MemoryStream resizedMemoryStream = new System.IO.MemoryStream();
 			byte[] tempPostedFileData;
 			try
 			{
-				processed.Save(resizedMemoryStream, imageEncoders, encoderParams);
+				processed.Save(resizedMemoryStream, jpegEncoder, encoderParams);
 				tempPostedFileData = resizedMemoryStream.ToArray();
 			}
 			finally
